@@ -28,7 +28,7 @@ namespace XenonPad
 
     public class Form1 : Form
     {
-        private readonly string themeFilePath = @"C:\XenonPad\user_theme.jar";
+        private readonly string themeFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "XenonPad", "user_theme.jar");
 
         private MenuStrip menuStrip;
         private Panel topPanel;
