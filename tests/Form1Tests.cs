@@ -153,6 +153,7 @@ namespace XenonPad.Tests
             var fonts = Tool<ComboBox>(form, 0);
             var sizes = Tool<ComboBox>(form, 1);
             string mono = FontFamily.GenericMonospace.Name;
+            var all = FontStyle.Bold | FontStyle.Italic | FontStyle.Underline | FontStyle.Strikeout;
             rtb.Text = "abcdef";
             rtb.Select(3, 0);
             Check(form, "B").Checked = true; // at the caret: Mono keeps no caret format, but the text stays as it was
@@ -169,7 +170,7 @@ namespace XenonPad.Tests
             {
                 copy.Select(i, 1);
                 bool selected = i == 1 || i == 2;
-                Assert.Equal(selected ? (FontStyle)15 : FontStyle.Regular, copy.SelectionFont.Style);
+                Assert.Equal(selected ? all : FontStyle.Regular, copy.SelectionFont.Style);
                 Assert.Equal(selected ? 20f : 12f, copy.SelectionFont.Size);
                 Assert.Equal(selected, copy.SelectionFont.FontFamily.Name == mono);
             }
@@ -213,7 +214,7 @@ namespace XenonPad.Tests
         [Fact]
         public void ThemeIsAppliedAndRememberedForTheNextStart()
         {
-            foreach (var (theme, other, back) in new[] { ("Light", "Dark", Color.White), ("Dark", "Light", Color.FromArgb(30, 30, 30)) })
+            foreach (var (theme, other, back, fore) in new[] { ("Light", "Dark", Color.White, Color.Black), ("Dark", "Light", Color.FromArgb(30, 30, 30), Color.White) })
             {
                 using (var form = Shown())
                 {
@@ -221,7 +222,7 @@ namespace XenonPad.Tests
                     Assert.True(Item(form, "Themes", theme).Checked);
                     Assert.False(Item(form, "Themes", other).Checked);
                     Assert.Equal(back.ToArgb(), Rtb(form).BackColor.ToArgb());
-                    Assert.Equal(theme == "Light" ? Color.Black : Color.White, Rtb(form).ForeColor);
+                    Assert.Equal(fore, Rtb(form).ForeColor);
                 }
                 using var next = Shown();
                 Assert.True(Item(next, "Themes", theme).Checked);
