@@ -221,7 +221,7 @@ namespace XenonPad
 
         private void SyncControlsWithCurrentSelection()
         {
-            var font = rtb.SelectionFont ?? rtb.Font;
+            var font = rtb.SelectionFont;
             if (font != null)
             {
                 if (cmbFonts.Items.Contains(font.FontFamily.Name))

@@ -182,6 +182,11 @@ namespace XenonPad.Tests
             Assert.True(Check(form, "B").Checked && Check(form, "I").Checked && Check(form, "U").Checked && Check(form, "S").Checked);
             Assert.Equal("20", sizes.SelectedItem);
             Assert.Equal(mono, fonts.SelectedItem);
+            rtb.Select(2, 2); // formatted "c" and plain "d" (the length is 2 already, for Mono): no font, both kept
+            copy.Rtf = rtb.Rtf;
+            copy.Select(2, 1);
+            Assert.Equal(all, copy.SelectionFont.Style);
+            Assert.Equal(20f, copy.SelectionFont.Size);
         }
 
         [Fact]
