@@ -151,7 +151,7 @@ namespace XenonPad
                 AutoSize = false,
                 Font = new Font("Arial", 10, stylePreview),
             };
-            cb.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            cb.TextAlign = ContentAlignment.MiddleCenter;
             return cb;
         }
 
@@ -208,12 +208,11 @@ namespace XenonPad
         {
             if (rtb.SelectionLength > 0)
             {
-                Color applyColor = System.Drawing.Color.Blue;
-                rtb.SelectionBackColor = applyColor;
+                rtb.SelectionBackColor = Color.Blue;
                 int newCaretPos = rtb.SelectionStart + rtb.SelectionLength;
                 rtb.SelectionStart = newCaretPos;
                 rtb.SelectionLength = 0;
-                rtb.SelectionBackColor = System.Drawing.Color.Transparent;
+                rtb.SelectionBackColor = Color.Transparent;
                 rtb.SelectionStart = newCaretPos;
                 rtb.Focus();
             }
