@@ -94,8 +94,8 @@ namespace XenonPad
             cmbSize.SelectedIndexChanged += (s, e) => ApplyFontAccordingToState();
             topPanel.Controls.Add(cmbSize);
 
-            int boldLeft = cmbSize.Right + 8, styleTop = 8;
-            chkBold = CreateSmallCheckBox("B", boldLeft, styleTop, FontStyle.Bold);
+            int styleTop = 8;
+            chkBold = CreateSmallCheckBox("B", cmbSize.Right + 8, styleTop, FontStyle.Bold);
             chkBold.CheckedChanged += (s, e) => ApplyFontAccordingToState();
             topPanel.Controls.Add(chkBold);
 
