@@ -258,7 +258,7 @@ namespace XenonPad
                 ofd.Filter = "Rich Text Format (*.rtf)|*.rtf";
                 if (ofd.ShowDialog() == DialogResult.OK)
                 {
-                    OpenFileAtStartup(ofd.FileName);
+                    OpenFile(ofd.FileName);
                 }
             }
         }
@@ -320,7 +320,7 @@ namespace XenonPad
             }
         }
 
-        public void OpenFileAtStartup(string filePath)
+        public void OpenFile(string filePath)
         {
             if (!File.Exists(filePath))
                 return;
@@ -506,7 +506,7 @@ namespace XenonPad
             base.OnShown(e);
             if (!string.IsNullOrEmpty(CurrentFileForStartup) && File.Exists(CurrentFileForStartup))
             {
-                OpenFileAtStartup(CurrentFileForStartup);
+                OpenFile(CurrentFileForStartup);
                 CurrentFileForStartup = null;
             }
         }

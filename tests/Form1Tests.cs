@@ -75,7 +75,7 @@ namespace XenonPad.Tests
         public void NewEmptiesTheTextAndExitCloses()
         {
             using var form = Shown();
-            form.OpenFileAtStartup(WriteFile("a.rtf", Rtf));
+            form.OpenFile(WriteFile("a.rtf", Rtf));
             Click(form, "File", "New");
             Assert.Equal("", Rtb(form).Text);
             Assert.Equal("XenonPad - Untitled", form.Text);
@@ -89,13 +89,13 @@ namespace XenonPad.Tests
             string path = WriteFile("a.rtf", Rtf);
             using (var form = Shown())
             {
-                form.OpenFileAtStartup(path);
+                form.OpenFile(path);
                 Rtb(form).Text = "Hello world";
                 Click(form, "File", "Save");
             }
             Assert.StartsWith(@"{\rtf", File.ReadAllText(path));
             using var reopened = Shown();
-            reopened.OpenFileAtStartup(path);
+            reopened.OpenFile(path);
             Assert.Equal("Hello world", Rtb(reopened).Text.TrimEnd());
         }
 
@@ -109,11 +109,11 @@ namespace XenonPad.Tests
                 "{\"Text\":\"St\",\"Strikeout\":true,\"Color\":\"#008000\",\"FontName\":\"" + serif + "\",\"FontSize\":20}]}");
             using (var form = Shown())
             {
-                form.OpenFileAtStartup(path);
+                form.OpenFile(path);
                 Click(form, "File", "Save");
             }
             using var reopened = Shown();
-            reopened.OpenFileAtStartup(path);
+            reopened.OpenFile(path);
             var rtb = Rtb(reopened);
             Assert.Equal("BoItSt", rtb.Text);
             var expected = new[]
@@ -137,7 +137,7 @@ namespace XenonPad.Tests
         public void XpfRunsWithoutFontOrColourOpenInTheDefaults()
         {
             using var form = Shown();
-            form.OpenFileAtStartup(WriteFile("plain.xpf", "{\"Runs\":[{\"Text\":\"ab\"}]}"));
+            form.OpenFile(WriteFile("plain.xpf", "{\"Runs\":[{\"Text\":\"ab\"}]}"));
             var rtb = Rtb(form);
             rtb.Select(0, 1);
             Assert.Equal(12f, rtb.SelectionFont.Size);
@@ -211,7 +211,7 @@ namespace XenonPad.Tests
         {
             using var form = Shown();
             Rtb(form).Text = "keep";
-            form.OpenFileAtStartup(Path.Combine(dir, "missing.rtf"));
+            form.OpenFile(Path.Combine(dir, "missing.rtf"));
             Assert.Equal("keep", Rtb(form).Text);
             Assert.Equal("XenonPad - Untitled", form.Text);
         }
